@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Wrapper type used when the serializer needs overrides and extra types; elements are read into
+/// Elements.
+/// </summary>
+public class SerializableList <T>
+{
+    #region [regionname] Constructors and Destructor
+
+    public SerializableList ()
+    {
+    }
+
+    #endregion Constructors 
+
+    #region [regionname] Properties (1) 
+
+    public List<T> Elements
+    {
+        get;
+        set;
+    }
+    #endregion Properties 
+}
