@@ -90,7 +90,7 @@ public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
                 var xmlRootAttribute = new XmlRootAttribute(xmlElementName);
                 var xmlSerializer = new XmlSerializer(xmlElementNameByTypeKeysValue.Key, xmlRootAttribute);
             
-                foreach (XmlNode node in nodes)
+                foreach (System.Xml.XmlNode node in nodes)
                 {
                     var xmlNodeReader = new XmlNodeReader(node);
                     // The cast to T throws if a registered type is not assignable to T.
@@ -99,7 +99,7 @@ public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
                     if (string.IsNullOrEmpty(dataElement.Name))
                     {
                         // attempt to get the name from the parent node
-                        XmlNode parentNode = node.ParentNode;
+                        System.Xml.XmlNode parentNode = node.ParentNode;
                         // Nameless elements inherit the parent's Name attribute, so wrappers can
                         // carry the key.
                         if (parentNode != null)

@@ -19,7 +19,8 @@ public class SimulationObject
 
 		if(descriptor != null)
 		{
-			// The tag is added again in AddDescriptor, so this descriptor name is tagged twice.
+			// The tag is added again in AddDescriptor; Tags holds it once, so removing the
+			// descriptor removes the tag.
 			Tags.AddTag(descriptor.Name);
 			this.AddDescriptor(descriptor);
 		}
@@ -414,7 +415,7 @@ public class SimulationObject
 				this.context.Reset(this.properties[i]);
 				for (int j = 0; j < this.properties[i].PropertyModifiers.Count; j++)
 				{
-					if(this.properties[i].PropertyModifiers[j].HasFlag(SimulationObjectPropertyModifierDescriptorFlags.IsBase))
+					if(this.properties[i].PropertyModifiers[j].HasFlag(SimulationObjectPropertyModifierDescriptor.SimulationObjectPropertyModifierDescriptorFlags.IsBase))
 						this.properties[i].PropertyModifiers[j].Process(ref this.context);
 				}
 				// The base value counts only IsBase modifiers and is clamped to the property

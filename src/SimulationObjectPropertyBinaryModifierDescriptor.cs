@@ -43,13 +43,13 @@ public class SimulationObjectPropertyBinaryModifierDescriptor : SimulationObject
     }
 
     [XmlAttribute]
-    public virtual string Left { get; private set; }
+    public virtual string Left { get; set; }
 
     [XmlAttribute]
-    public virtual string Right { get; private set; }
+    public virtual string Right { get; set; }
 
     [XmlAttribute]
-    public virtual OperationTypes BinaryOperationType { get; private set; }
+    public virtual OperationTypes BinaryOperationType { get; set; }
 
     /// <summary>
     /// Each call builds a new modifier, which evaluates Left and Right against the given owner and

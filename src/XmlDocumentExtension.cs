@@ -14,7 +14,7 @@ public static class XmlDocumentExtension
     /// </summary>
     /// <param name="xmlDocument">XML document.</param>
     /// <param name="xpath">XPath string.</param>
-    public static XmlNode CreateNodeFromXPath(this XmlDocument xmlDocument, string xpath)
+    public static System.Xml.XmlNode CreateNodeFromXPath(this XmlDocument xmlDocument, string xpath)
     {
         // Each match is one step of the path: group 1 is an element name, groups 3 and 4 an
         // optional [@attr='value'] filter, group 5 a trailing /@attr step.
@@ -22,7 +22,7 @@ public static class XmlDocumentExtension
         Match match = regex.Match(xpath);
 
         // We use the DocumentElement because we don't want to redo the root (eg: /Datatable)
-        XmlNode parent = xmlDocument.DocumentElement;
+        System.Xml.XmlNode parent = xmlDocument.DocumentElement;
 
         var calculatedXPath = new StringBuilder();
 
@@ -40,7 +40,7 @@ public static class XmlDocumentExtension
 
             string expression = calculatedXPath.ToString();
 
-            XmlNode childNode = xmlDocument.SelectSingleNode(expression);
+            System.Xml.XmlNode childNode = xmlDocument.SelectSingleNode(expression);
 
             // If the child doesn't exist...
             if (null == childNode)
