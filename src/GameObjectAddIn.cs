@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,13 +8,14 @@ using UnityEngine;
 public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
     private GameObject root;
     private GameObject gameObject;
+    private Stack<GameObject> previous = new Stack<GameObject>();
 
     public GameObjectAddIn() : base() {
     }
 
     public override void OnEnter(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal) {
-        // The parent is kept so OnLeave can restore it; as a single field, entering a nested node
-        // of the same kind overwrites it.
+        // The parent is kept so OnLeave can restore it; each node's is stacked, so a nested node
+        // of the same kind does not overwrite it.
         root = gameObject;
 
         string name = string.IsNullOrEmpty(node.Name) ? "GameObject" : traversal.InterpreterContext.Evaluate(node.Name).ToString();
@@ -49,15 +51,13 @@ public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
         }
 
         gameObject = this.gameObject;
-    }
-
-    public override void OnLeave(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal) {
-        gameObject = root;
 
         // At the root there is no parent, so the new object is left as the current one and the
         // caller can pick it up as the result.
-        if (null == gameObject) {
-            gameObject = this.gameObject;
-        }
+        previous.Push(null != root ? root : this.gameObject);
+    }
+
+    public override void OnLeave(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal) {
+        gameObject = previous.Pop();
     }
 }

@@ -20,24 +20,17 @@ public class XmlGameObjectMaterialNode : XmlNode
         Suffix = System.String.Empty;
 	}
 
-    /// <summary>
-    /// Gets or sets traversal child nodes.
-    /// </summary>  
-    [XmlElement(Type = typeof(XmlNode), ElementName = "Node")]
-    public XmlNode[] Nodes { get; set; }
-
-
     [XmlAttribute("Path")]
-    public string Path { get; private set; }
+    public string Path { get; set; }
 
     [XmlAttribute("Shader")]
-    public string ShaderName { get; private set; }
+    public string ShaderName { get; set; }
 
     [XmlAttribute("Prefix")]
-    public string Prefix { get; private set; }
+    public string Prefix { get; set; }
 
     [XmlAttribute("Suffix")]
-    public string Suffix { get; internal set; }
+    public string Suffix { get; set; }
 }
 
 /// <summary>
@@ -78,45 +71,45 @@ public class GameObjectMaterialAddIn : SimulationObjectTraversal.AddIn
             // The renderer hands back its own material instances; they are edited in place and
             // written back together at the end.
             Material[] materials = gameObject.renderer.materials;
-            // One trimmed name per material, filled only when a new shader is applied, and indexed
-            // by material position in the loop below.
+            // One trimmed name per material, indexed by material position in the loop below.
             List<string> toKeep = new List<string>(materials.Length);
+            Shader newShader = null;
 
             if (!String.IsNullOrEmpty(xmlMatNode.ShaderName))
             {
                 string newShaderName = traversal.InterpreterContext.Evaluate(xmlMatNode.ShaderName).ToString();
-                Shader newShader = Resources.Load(newShaderName) as Shader; 
+                newShader = Resources.Load(newShaderName) as Shader; 
+            }
 
+            for (int i = 0; i < materials.Length; ++i)
+            {
+                string mat = materials[i].name;
+
+                // The original name is read first because the fresh material replaced here
+                // loses it; with no shader loaded, the original materials are kept.
                 if (null != newShader)
                 {
-                    for (int i = 0; i < materials.Length; ++i)
+                    materials[i] = new Material(newShader);
+                }
+
+                mat = mat.Replace("(instance)", string.Empty).Trim();
+
+                // Keeps only the text after "-base", or else after the last dash, so
+                // "wall-base_x" gives "_x" and "wall-metal" gives "metal".
+                if (mat.Contains("-base"))
+                {
+                    mat = mat.Substring(mat.IndexOf("-base") + "-base".Length);
+                }
+                else
+                {
+                    int lastDashIndex = mat.LastIndexOf('-');
+                    if (lastDashIndex != -1)
                     {
-                        string mat = materials[i].name;
-
-                        // The original name is read first because the fresh material replaced here
-                        // loses it.
-                        materials[i] = new Material(newShader);
-
-                        mat = mat.Replace("(instance)", string.Empty).Trim();
-
-                        // Keeps only the text after "-base", or else after the last dash, so
-                        // "wall-base_x" gives "_x" and "wall-metal" gives "metal".
-                        if (mat.Contains("-base"))
-                        {
-                            mat = mat.Substring(mat.IndexOf("-base") + "-base".Length);
-                        }
-                        else
-                        {
-                            int lastDashIndex = mat.LastIndexOf('-');
-                            if (lastDashIndex != -1)
-                            {
-                                mat = mat.Substring(lastDashIndex + 1);
-                            }
-                        }
-
-                        toKeep.Add(mat);
+                        mat = mat.Substring(lastDashIndex + 1);
                     }
                 }
+
+                toKeep.Add(mat);
             }
 
             string path = traversal.InterpreterContext.Evaluate(xmlMatNode.Path).ToString();

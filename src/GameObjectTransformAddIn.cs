@@ -14,7 +14,7 @@ public class XmlGameObjectTransformNode : XmlNode
     }
 
     [XmlAttribute("UniformScale")]
-    public float UniformScale { get; internal set; }
+    public float UniformScale { get; set; }
 }
 
 public class GameObjectTransformAddIn : SimulationObjectTraversal.AddIn

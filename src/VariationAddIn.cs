@@ -19,14 +19,14 @@ public class XmlVariationNode : XmlNode
     }
 
     [XmlAttribute("Weights")]
-    public string Weights { get; private set; }
+    public string Weights { get; set; }
 
     private string separators;
     [XmlAttribute("Separator")]
     public string Separators
     {
         get { return separators; }
-        private set
+        set
         {
             if (!string.IsNullOrEmpty(value))
             {
@@ -55,13 +55,13 @@ public class VariationAddIn : SimulationObjectTraversal.AddIn
     /// </remarks>
     public static string ToVariation(int value)
     {
-        // Letters after the first are built by recursion on value / 26, so 27 gives "BB" and not
-        // "AB", and the sequence skips names like "AB".
+        // Letters before the last are built by recursion on value / 26 - 1, so 27 gives "AB", 51
+        // "AZ" and 52 "BA".
         string alpha = string.Empty + (char)((value % 26) + 'A');
 
         if (26 <= value)
         {
-            alpha = alpha.Insert(0, ToVariation(value / 26));
+            alpha = alpha.Insert(0, ToVariation(value / 26 - 1));
         }
 
         return alpha;

@@ -14,6 +14,6 @@ public class XmlGameObjectNode : XmlNode {
     [XmlAttribute("Prefab")]
     public string Prefab {
         get;
-        internal set;
+        set;
     }
 }

@@ -17,13 +17,13 @@ public class XmlNode {
     [XmlAttribute("Name")]
     public string Name {
         get;
-        internal set;
+        set;
     }
 
     [XmlAttribute("Type")]
     public string Type {
         get;
-        internal set;
+        set;
     }
 
     [XmlIgnore]
@@ -45,7 +45,7 @@ public class XmlNode {
     [XmlAttribute("Condition")]
     public string Condition {
         get;
-        internal set;
+        set;
     }
 
     [XmlElement(ElementName = "Node", Type = typeof(XmlNode))]

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 public class InterpreterTests
@@ -10,6 +11,20 @@ public class InterpreterTests
 
         Assert.Equal(new[] { "$(Health)", "5", ">", "count(../EmpireY)", "1", "==", "&&" }, tokens);
         Assert.Equal(true, Interpreter.Execute(tokens, ShipContext()));
+    }
+
+    [Fact]
+    public void ConditionsGateNodesInATraversal()
+    {
+        MappingTests.PutAssets(true);
+        XmlGameObjectNode broken = new XmlGameObjectNode { Name = "Broken", Prefab = "Ships/Part", Condition = "(1 + 2" };
+        XmlGameObjectNode weak = new XmlGameObjectNode { Name = "Weak", Prefab = "Ships/Part", Condition = "$(Health) > 50" };
+        XmlGameObjectNode healthy = new XmlGameObjectNode { Name = "Healthy", Prefab = "Ships/Part", Condition = "$(Health) > 5", Nodes = new XmlNode[] { weak } };
+
+        GameObject built = MappingTests.Traverse(new XmlNode[] { broken, healthy });
+
+        Assert.Equal("Healthy", built.name);
+        Assert.Equal(0, built.transform.childCount);
     }
 
     [Fact]
