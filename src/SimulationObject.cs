@@ -58,7 +58,9 @@ public class SimulationObject
 			other.Parent.RemoveObject(other);
 		}
 
-		foreach (SimulationObjectPropertyModifierProvider provider in other.AscendingPropertyModifierProviders)
+		// The child's providers are read from a copy, since the calls below change its list.
+		List<SimulationObjectPropertyModifierProvider> providers = new List<SimulationObjectPropertyModifierProvider>(other.AscendingPropertyModifierProviders);
+		foreach (SimulationObjectPropertyModifierProvider provider in providers)
 		{
 			// Root-bound providers belong to the old root; they are removed before the move so
 			// they can be replayed against the new root.
@@ -80,10 +82,12 @@ public class SimulationObject
 		}
 
 		// Providers coming up from the child are replayed here so they can keep climbing past this
-		// object.
-		foreach (SimulationObjectPropertyModifierProvider provider in other.AscendingPropertyModifierProviders)
+		// object; root-bound ones, taken off the child above, are replayed from the child so it
+		// holds them again.
+		foreach (SimulationObjectPropertyModifierProvider provider in providers)
 		{
-			AddModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
+			SimulationObject replayFrom = provider.Path[provider.Index] == SimulationObjectPropertyPath.Root ? other : this;
+			replayFrom.AddModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
 		}
 	}
 
@@ -284,12 +288,13 @@ public class SimulationObject
 		objects.Remove(other);
 		other.Parent = null;
 
-		foreach (SimulationObjectPropertyModifierProvider provider in other.AscendingPropertyModifierProviders)
+		foreach (SimulationObjectPropertyModifierProvider provider in new List<SimulationObjectPropertyModifierProvider>(other.AscendingPropertyModifierProviders))
 		{
-			// Providers at "..." steps are replayed on the detached child so they search its own
-			// ancestry again.
+			// Providers at "..." steps are replayed on the detached child, its own root now, in
+			// place of their registration there.
 			if (provider.Path[provider.Index] == "...")
 			{
+				other.RemoveModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
 				other.AddModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
 			}
 		}
@@ -537,8 +542,8 @@ public class SimulationObject
 		{
 			if (this.descriptors[i].Type == type)
 			{
-				// Assumes every name of that type starts with the type; a shorter name throws.
-				result.Add(this.descriptors[i].Name.ToString().Substring(type.ToString().Length));
+				string name = this.descriptors[i].Name;
+				result.Add(name.StartsWith(type) ? name.Substring(type.ToString().Length) : name);
 			}
 		}
 
@@ -710,7 +715,7 @@ public class SimulationObject
 				{
 					
 					parent = parent.Parent;
-					parent.AddOrRemoveProvider(index, propertyModifierDescriptor, source, descriptorSource, isRemoving, AscendingPropertyModifierProviders);
+					parent.AddOrRemoveProvider(index, propertyModifierDescriptor, source, descriptorSource, isRemoving, parent.AscendingPropertyModifierProviders);
 				}
 
 				parent.BubbleDown(path, (index + 1), propertyModifierDescriptor, source, descriptorSource, isRemoving);

@@ -202,7 +202,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
     /// at once.
     /// </summary>
     public void RemoveDescriptorsByName(StaticString descriptorNames) {
-        SimulationObject.RemoveDescriptorByName(descriptorNames);
+        SimulationObject.RemoveDescriptorsByName(descriptorNames);
 
         // Collection may have completely changed
         OnDescriptorCollectionChanged(null, CollectionChangeAction.Remove);
