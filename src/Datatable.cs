@@ -292,6 +292,9 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
             // of building each one as a DOM node.
             using (XmlWriter datatableWriter = navigator.AppendChild())
             {
+                // Something written first keeps XmlSerializer from starting a document, which
+                // this fragment writer refuses.
+                datatableWriter.WriteWhitespace(string.Empty);
                 foreach (IDatatableElement current in this.GetValues())
                 {
                     // Serializes as type T, so the overrides and extra types used by Deserialize
@@ -302,9 +305,8 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
             }
 
             string directory = Path.GetDirectoryName(xmlPath);
-            // An xmlPath without a directory part gives an empty directory name, which reaches the
-            // catch below as a failure.
-            if (!Directory.Exists(directory))
+            // An xmlPath without a directory part gives an empty directory name: nothing to create.
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }

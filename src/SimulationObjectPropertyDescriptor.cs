@@ -114,7 +114,9 @@ public class SimulationObjectPropertyDescriptor
             }
             else
             {
-                Flags &=~SimulationObjectPropertyBitField.CompoundMaximum;
+                // Only the bit beside Compound is cleared, so a false read after IsCompound="true"
+                // keeps the property compound.
+                Flags &=~(SimulationObjectPropertyBitField.CompoundMaximum ^ SimulationObjectPropertyBitField.Compound);
             }
         }
     }
@@ -138,7 +140,9 @@ public class SimulationObjectPropertyDescriptor
             }
             else
             {
-                Flags &=~SimulationObjectPropertyBitField.CompoundMinimum;
+                // Only the bit beside Compound is cleared, so a false read after IsCompound="true"
+                // keeps the property compound.
+                Flags &=~(SimulationObjectPropertyBitField.CompoundMinimum ^ SimulationObjectPropertyBitField.Compound);
             }
         }
     }

@@ -83,6 +83,14 @@ public class SimulationObjectPropertyPath
 
     #region methods
     /// <summary>
+    /// Gives back the path it was made from, its tokens joined by '/'.
+    /// </summary>
+    public override string ToString()
+    {
+        return string.Join("/", tokens);
+    }
+
+    /// <summary>
     /// Checks whether <see cref ="tag"/> is contained in <see cref="SimulationObjectPropertyPath"/>.
     /// </summary>
     /// <returns><c>true</c>, if contains was checked, <c>false</c> otherwise.</returns>
