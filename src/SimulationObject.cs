@@ -542,8 +542,8 @@ public class SimulationObject
 		{
 			if (this.descriptors[i].Type == type)
 			{
-				string name = this.descriptors[i].Name;
-				result.Add(name.StartsWith(type) ? name.Substring(type.ToString().Length) : name);
+				string descriptorName = this.descriptors[i].Name;
+				result.Add(descriptorName.StartsWith(type) ? descriptorName.Substring(type.ToString().Length) : descriptorName);
 			}
 		}
 
