@@ -605,7 +605,7 @@ public class SimulationObject
 		for (int i = 0; i < this.properties.Count; ++i)
 		{
 			string propertyName = this.properties[i].Name;
-			result.SetPropertyBaseValue(propertyName, this.GetPropertyBaseValue(propertyName, 0.0f));
+			result.SetPropertyBaseValue(propertyName, this.properties[i].BaseValue);
 		}
 		
 		for (int i = 0; i < this.objects.Count; ++i)
@@ -837,7 +837,7 @@ public class SimulationObject
 				List<SimulationObjectProperty> dependsOf = new List<SimulationObjectProperty>();
 				FillBindingDependance(dependsOf, property);
 
-				int index = properties.Count - 1;
+				int index = 0;
 				for (int i = 0; i < propertyModifier.BindedProperties.Count; ++i)
 				{
 					// Check if we bind to our dependants properties as it will lead to a cyclic reference
@@ -852,13 +852,13 @@ public class SimulationObject
 					propertyModifier.BindedProperties[i].Bindings.Add(property);
 					int tempIndex = this.properties.IndexOf(propertyModifier.BindedProperties[i]);
 
-					if (index > tempIndex)
+					if (index < tempIndex)
 					{
 						index = tempIndex;
 					}
 				}
 
-				// The property moves before the earliest property it binds to, keeping the order
+				// The property moves just after the last property it binds to, keeping the order
 				// used when properties are recomputed.
 				int propertyIndex = this.properties.IndexOf(property);
 				if (propertyIndex < index)
@@ -887,9 +887,11 @@ public class SimulationObject
 
 		for (int i = 0; i < property.Bindings.Count; ++i)
 		{
-			// Dependants move along, each placed at the same index in front of the one moved
-			// before it.
-			this.MoveDependance(index, property.Bindings[i]);
+			// Dependants standing before the moved property move along, each placed just after it.
+			if (this.properties.IndexOf(property.Bindings[i]) < this.properties.IndexOf(property))
+			{
+				this.MoveDependance(this.properties.IndexOf(property), property.Bindings[i]);
+			}
 		}
 	}
 

@@ -126,13 +126,19 @@ public class SimulationObjectPropertyPath
         }
 
         bool ret = false;
-        // Scans every occurrence of tag in the token, and a hit counts only if it ends the token
-        // or is followed by a comma. For token "Hero,Unit", tag "Unit" matches at the end, while
-        // "Her" fails because 'o' follows it.
+        // Scans every occurrence of tag in the token, and a hit counts only if it starts the token
+        // or follows a comma, and ends the token or is followed by a comma. For token "Hero,Unit",
+        // tag "Unit" matches at the end, while "Her" fails because 'o' follows it and "nit"
+        // because 'U' precedes it.
         for (int tokenTagIndex = this[index].IndexOf(tag);
         		tokenTagIndex > -1;
         		tokenTagIndex = this[index].IndexOf(tag, tokenTagIndex + tag.Length))
         {
+            if (tokenTagIndex > 0 && this[index][tokenTagIndex - 1] != ',')
+            {
+                continue;
+            }
+
             if (tokenTagIndex + tag.Length < this[index].Length)
             {
                 if (this[index][tokenTagIndex + tag.Length] == ',')

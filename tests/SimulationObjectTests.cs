@@ -46,6 +46,18 @@ public class SimulationObjectTests
         Assert.True(path.ContainsAt("Unit", 1));
         Assert.False(path.ContainsAt("Her", 1));
         Assert.False(path.ContainsAt("Unit", 5));
+        //X//UnitPikeman,RankVeteran").ContainsAt("Pikeman", 2));
+
+        // A descriptor whose name only ends another's tag neither adds nor takes that one's modifiers.
+        SimulationObject tower = new SimulationObject("Tower", Descriptor("Hull", new SimulationObjectPropertyDescriptor("Armor", 10f)));
+        tower.AddDescriptor(Descriptor("ArmorPlating", Modifier("ArmorPlating", "Armor", "5", Operation.Addition)));
+        SimulationObjectDescriptor plating = Descriptor("Plating");
+        tower.AddDescriptor(plating);
+        tower.RefreshProperties();
+        Assert.Equal(15f, tower.GetPropertyValue("Armor"));
+        tower.RemoveDescriptor(plating);
+        tower.RefreshProperties();
+        Assert.Equal(15f, tower.GetPropertyValue("Armor"));
     }
 
     [Fact]
@@ -100,6 +112,26 @@ public class SimulationObjectTests
             Modifier("Unit", "Value", "0.1", Operation.Percent), Modifier("Unit", "Value", "0.1", Operation.Percent)));
         unit.RefreshProperties();
         Assert.Equal(120f, unit.GetPropertyValue("Value"));
+    }
+
+    [Fact]
+    public void OneRefreshComputesEachPropertyAfterEveryPropertyItBindsTo()
+    {
+        SimulationObject realm = new SimulationObject("Realm", Descriptor("RealmNorth", Modifier("RealmNorth//UnitPikeman", "Attack", "1", Operation.Addition)));
+        SimulationObject pikeman = new SimulationObject("Pikeman", Descriptor("UnitPikeman",
+            new SimulationObjectPropertyDescriptor("Attack", 4f), new SimulationObjectPropertyDescriptor("Health", 30f, 0f, 40f),
+            new SimulationObjectPropertyDescriptor("Strength", 0f), new SimulationObjectPropertyDescriptor("Range", 1f),
+            new SimulationObjectPropertyBinaryModifierDescriptor("UnitPikeman", "Strength", "$(Attack)", "$(Health)", Operation.Multiplication, Operation.Addition)));
+        realm.AddObject(pikeman);
+        realm.RefreshProperties();
+        Assert.Equal(150f, pikeman.GetPropertyValue("Strength"));
+
+        // Dp reads P, which reads Q: the dependant moves along behind P.
+        SimulationObject chain = new SimulationObject("Chain", Descriptor("Chain",
+            new SimulationObjectPropertyDescriptor("Dp", 0f), new SimulationObjectPropertyDescriptor("Q", 5f), new SimulationObjectPropertyDescriptor("P", 1f),
+            Modifier("Chain", "Dp", "$(P)", Operation.Addition), Modifier("Chain", "P", "$(Q)", Operation.Addition)));
+        chain.RefreshProperties();
+        Assert.Equal(6f, chain.GetPropertyValue("Dp"));
     }
 
     [Fact]
@@ -175,6 +207,13 @@ public class SimulationObjectTests
         Assert.Equal(30f, clone.Objects[0].Objects[0].GetPropertyValue("Power"));
         Assert.Equal(55f, clone.GetPropertyValue("Money"));
         Assert.Equal(50f, empire.GetPropertyBaseValue("Money"));
+
+        // IsBase modifiers count once in the clone too.
+        SimulationObject tower = new SimulationObject("Tower", Descriptor("BuildingTower", new SimulationObjectPropertyDescriptor("Armor", 10f),
+            IsBase(Modifier("BuildingTower", "Armor", "5", Operation.Addition)), Modifier("BuildingTower", "Armor", "2", Operation.Multiplication)));
+        SimulationObject towerClone = tower.Clone();
+        towerClone.RefreshProperties();
+        Assert.Equal(30f, towerClone.GetPropertyValue("Armor"));
     }
 
     [Fact]
