@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 using System.Xml.Serialization;
@@ -87,6 +88,10 @@ public class SimulationObjectWrapper : IXmlSerializable {
             reader.ReadStartElement("Simulation");
             reader.MoveToContent();
 
+            // Saved values are set once every block is read, so the descriptors, written after the
+            // properties, have made those properties by then.
+            Dictionary<string, float> values = new Dictionary<string, float>();
+
             while (reader.NodeType == XmlNodeType.Element) {
                 switch (reader.Name) {
                     case "Properties":
@@ -105,9 +110,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
                                     // was written with.
                                     double value = Convert.ToDouble(reader.ReadString());
 
-                                    // Only properties that already exist on the object are set;
-                                    // unknown names are dropped without notice.
-                                    SetPropertyBaseValue(propertyName, (float)value);
+                                    values[propertyName] = (float)value;
                                 }
 
                                 // Skip moves past the rest of the Property element whether it was
@@ -158,6 +161,12 @@ public class SimulationObjectWrapper : IXmlSerializable {
                 }
 
                 reader.MoveToContent();
+            }
+
+            // Only properties that exist on the object are set; unknown names are dropped without
+            // notice.
+            foreach (KeyValuePair<string, float> value in values) {
+                SetPropertyBaseValue(value.Key, value.Value);
             }
         }
 

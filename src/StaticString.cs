@@ -188,8 +188,9 @@ public class StaticString : IComparable<StaticString>, IXmlSerializable
     /// <param name="reader">Xml reader.</param>
     public void ReadXml(XmlReader reader)
     {
-        // Reads the element text content and interns it the same way as the string constructor.
-        string s = reader.ReadString();
+        // Reads the whole element, end tag included, and interns its text the same way as the
+        // string constructor.
+        string s = reader.ReadElementContentAsString();
 
         int handle;
         if (handles.TryGetValue(s, out handle))

@@ -130,10 +130,9 @@ public abstract class XmlNodeTraversal
 
         if (null != node.Nodes)
         {
-            // Children go through the public overload, which calls Reset again for each child.
-            foreach (XmlNode childNode in node.Nodes)
+            for (int i = 0; i < node.Nodes.Length; i++)
             {
-                Traverse(childNode);
+                Traverse(ref node.Nodes[i]);
             }
         }
 

@@ -116,6 +116,17 @@ public class MappingTests
         Assert.Equal(new[] { "enter Flag", "leave Flag" }, traversal.Calls);
     }
 
+    [Fact]
+    public void ACallersOwnNodeTraversalWalksTheTreeWithOneReset()
+    {
+        StepTraversal traversal = new StepTraversal();
+        XmlNode inner = new XmlNode { Name = "inner", Type = "Step" };
+
+        traversal.Traverse(new XmlNode { Name = "outer", Type = "Step", Nodes = new[] { inner } });
+
+        Assert.Equal("+outer+inner-inner-outer", traversal.Log);
+    }
+
     internal static XmlMappingCollection Load()
     {
         XmlMappingCollection mappings = new XmlMappingCollection();
@@ -153,6 +164,26 @@ public class MappingTests
         Resources.Assets["Shaders/Hull"] = shader;
         Resources.Assets["Textures/Ships/hull_a_DIFF"] = new Texture2D();
         return shader;
+    }
+
+    private class StepTraversal : XmlNodeTraversal
+    {
+        public string Log = string.Empty;
+
+        public override void Reset()
+        {
+            Log = string.Empty;
+        }
+
+        public void OnEnterStep(XmlNode node)
+        {
+            Log += "+" + node.Name;
+        }
+
+        public void OnLeaveStep(XmlNode node)
+        {
+            Log += "-" + node.Name;
+        }
     }
 
     private class BannerTraversal : SimulationObjectTraversal

@@ -30,6 +30,21 @@ public class UtilityTests
         serializer.Serialize(writer, zeta);
         Assert.Contains(">UtilityTests.Zeta<", writer.ToString());
         Assert.True((StaticString)serializer.Deserialize(new StringReader(writer.ToString())) == zeta);
+        Assert.True((StaticString)serializer.Deserialize(new StringReader("<StaticString />")) == StaticString.Empty);
+
+        // As a member it reads its whole element, leaving the members after it to the serializer.
+        XmlSerializer pairSerializer = new XmlSerializer(typeof(Pair));
+        writer = new StringWriter();
+        pairSerializer.Serialize(writer, new Pair { Key = "Sword", Note = "sharp", Count = 3 });
+        Pair pair = (Pair)pairSerializer.Deserialize(new StringReader(writer.ToString()));
+        Assert.Equal("Sword sharp 3", pair.Key + " " + pair.Note + " " + pair.Count);
+    }
+
+    public class Pair
+    {
+        public StaticString Key;
+        public string Note;
+        public int Count;
     }
 
     [Fact]

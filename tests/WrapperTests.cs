@@ -29,6 +29,8 @@ public class WrapperTests
         Read(empty, xml);
         Assert.Equal("Frigate", empty.SimulationObject.Name.ToString());
         Assert.Equal(new[] { "ShipA", "HullHeavy" }, empty.SimulationObject.Descriptors.Select(descriptor => descriptor.Name.ToString()));
+        empty.RefreshProperties();
+        Assert.Equal(40f, empty.GetPropertyValue("Health"));
         Assert.StartsWith("<Ship Class=\"SimulationObjectWrapper\"><Simulation Name=\"Frigate\">", Write(writer => wrapper.WriteOuterXml(writer, "Ship")));
     }
 
