@@ -888,9 +888,10 @@ public class SimulationObject
 		for (int i = 0; i < property.Bindings.Count; ++i)
 		{
 			// Dependants standing before the moved property move along, each placed just after it.
-			if (this.properties.IndexOf(property.Bindings[i]) < this.properties.IndexOf(property))
+			int propertyIndex = this.properties.IndexOf(property);
+			if (this.properties.IndexOf(property.Bindings[i]) < propertyIndex)
 			{
-				this.MoveDependance(this.properties.IndexOf(property), property.Bindings[i]);
+				this.MoveDependance(propertyIndex, property.Bindings[i]);
 			}
 		}
 	}
