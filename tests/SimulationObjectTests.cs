@@ -132,6 +132,12 @@ public class SimulationObjectTests
             Modifier("Chain", "Dp", "$(P)", Operation.Addition), Modifier("Chain", "P", "$(Q)", Operation.Addition)));
         chain.RefreshProperties();
         Assert.Equal(6f, chain.GetPropertyValue("Dp"));
+
+        // Q reading Dp would close a cycle: that modifier is refused and logged.
+        string errors = TestData.CaptureErrors(() => chain.AddDescriptor(Descriptor("Loop", Modifier("Chain", "Q", "$(Dp)", Operation.Addition))));
+        chain.RefreshProperties();
+        Assert.Contains("cyclic reference", errors);
+        Assert.Equal(5f, chain.GetPropertyValue("Q"));
     }
 
     [Fact]
