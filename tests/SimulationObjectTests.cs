@@ -46,7 +46,6 @@ public class SimulationObjectTests
         Assert.True(path.ContainsAt("Unit", 1));
         Assert.False(path.ContainsAt("Her", 1));
         Assert.False(path.ContainsAt("Unit", 5));
-        //X//UnitPikeman,RankVeteran").ContainsAt("Pikeman", 2));
 
         // A descriptor whose name only ends another's tag neither adds nor takes that one's modifiers.
         SimulationObject tower = new SimulationObject("Tower", Descriptor("Hull", new SimulationObjectPropertyDescriptor("Armor", 10f)));
