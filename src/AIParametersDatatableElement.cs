@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
@@ -94,14 +95,14 @@ public class AIParametersDatatableElement : IDatatableElement
         {
             get
             {
-                return Value.ToString();
+                return Value.ToString(CultureInfo.InvariantCulture);
             }
 
             set
             {
-                // float.Parse uses the current culture, so a comma-decimal culture would read
-                // "0.5" differently; a malformed value throws during deserialization.
-                this.Value = float.Parse(value);
+                // Read in the invariant culture, as data files are written; a malformed value
+                // throws during deserialization.
+                this.Value = float.Parse(value, CultureInfo.InvariantCulture);
             }
         }
         #endregion Properties 

@@ -78,9 +78,8 @@ public class Coroutine
     // [/summary]
     public void Finish()
     {
-        // Blocks the caller until done; a suspended coroutine never finishes, so this loop would
-        // not end.
-        while (!this.Finished)
+        // Blocks the caller until done, or until the coroutine is suspended, as RunFor does.
+        while (!this.Finished && !this.Suspended)
         {
             this.Run();
         }

@@ -143,7 +143,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
         FileStream file = null;
         try
         {
-	        file = new FileStream (xmlPath, FileMode.Open);
+	        file = new FileStream (xmlPath, FileMode.Open, FileAccess.Read);
 	        var xmlRootAttribute = new XmlRootAttribute();
 	        // The XML root element must be named Datatable.
 	        xmlRootAttribute.ElementName = datatableRootName;
@@ -158,7 +158,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        }
 	        else
 	        {
-	            var xmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute);
+	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute));
 	            list = (List < T >)xmlSerializer.Deserialize(file);
 	        }
 
@@ -245,7 +245,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        }
 	        else
 	        {
-	            var xmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute);
+	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute));
 	            result = (List < T >)xmlSerializer.Deserialize(textReader);
 	        }
 
@@ -376,9 +376,14 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
     }
     #endregion Methods 
 
-    #region [regionname] Fields (3) 
+    #region [regionname] Fields (4) 
 
     private const string datatableRootName = "Datatable";
+    /// <summary>
+    /// Made once and kept: each serializer made with a root override generates an assembly that
+    /// is never unloaded.
+    /// </summary>
+    private static XmlSerializer listXmlSerializer;
     private static object lockobject = new object();
     /// <summary>
     /// Starts true, so duplicates overwrite unless a caller sets IsSilent to false.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml;
 using System.IO;
@@ -88,7 +89,7 @@ public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
                 XmlNodeList nodes = xmlDocument.SelectNodes("//" + xmlElementName);
 
                 var xmlRootAttribute = new XmlRootAttribute(xmlElementName);
-                var xmlSerializer = new XmlSerializer(xmlElementNameByTypeKeysValue.Key, xmlRootAttribute);
+                var xmlSerializer = xmlSerializers.GetOrAdd(xmlElementNameByTypeKeysValue.Key.AssemblyQualifiedName + "/" + xmlElementName, key => new XmlSerializer(xmlElementNameByTypeKeysValue.Key, xmlRootAttribute));
             
                 foreach (System.Xml.XmlNode node in nodes)
                 {
@@ -127,8 +128,13 @@ public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
     public Dictionary<Type, List<string>> XmlElementNameByType { get { return this.xmlElementNameByType; } }
     #endregion Properties 
 
-    #region [regionname] Fields (1) 
+    #region [regionname] Fields (2) 
 
     private Dictionary<Type, List<string>> xmlElementNameByType = new Dictionary<Type, List<string>>();
+    /// <summary>
+    /// One serializer per type and element name, made once and kept: each serializer made with a
+    /// root override generates an assembly that is never unloaded.
+    /// </summary>
+    private static ConcurrentDictionary<string, XmlSerializer> xmlSerializers = new ConcurrentDictionary<string, XmlSerializer>();
     #endregion Fields 
 }

@@ -16,6 +16,8 @@ public class XmlGameObjectMaterialNode : XmlNode
     public XmlGameObjectMaterialNode()
 	{
 		Type = "Material";
+        Name = System.String.Empty;
+        Path = System.String.Empty;
         Prefix = System.String.Empty;
         Suffix = System.String.Empty;
 	}
@@ -92,7 +94,7 @@ public class GameObjectMaterialAddIn : SimulationObjectTraversal.AddIn
                     materials[i] = new Material(newShader);
                 }
 
-                mat = mat.Replace("(instance)", string.Empty).Trim();
+                mat = mat.Replace("(Instance)", string.Empty).Trim();
 
                 // Keeps only the text after "-base", or else after the last dash, so
                 // "wall-base_x" gives "_x" and "wall-metal" gives "metal".

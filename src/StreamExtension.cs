@@ -10,8 +10,8 @@ public static class StreamExtension
     // Same as a .Net Framework 4 enhancement
     public static void CopyTo(this Stream source, Stream destination)
     {
-        // The buffer is one static array shared by every call, so two copies running at once on
-        // different threads would overwrite each other's data.
+        // Each call has its own buffer, so copies may run at once on different threads.
+        var buffer = new byte[16 * 1024];
         var count = 0;
         while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
         {
@@ -34,10 +34,10 @@ public static class StreamExtension
         }
         catch
         {
+            // A failure inside the copy reaches the caller instead of a short result.
+            throw;
         }
 
-        // Any failure inside the copy is swallowed, so the caller gets whatever bytes were written
-        // before it, possibly none, with no error.
         return stream.ToArray();
     }
 
@@ -53,11 +53,10 @@ public static class StreamExtension
         }
         catch
         {
+            // A corrupt or truncated input throws instead of yielding the bytes decoded so far.
+            throw;
         }
 
-        // A corrupt or truncated input yields the bytes decoded so far instead of an exception.
         return stream.ToArray();
     }
-
-    private static byte[] buffer = new byte[16 * 1024];
 }

@@ -78,6 +78,12 @@ public class XmlMappingCollection
     };
 
     /// <summary>
+    /// Made once and kept: each serializer made with extra types generates an assembly that is
+    /// never unloaded.
+    /// </summary>
+    private static XmlSerializer mappingSerializer;
+
+    /// <summary>
     /// Constructor.
     /// </summary>
     public XmlMappingCollection()
@@ -123,7 +129,7 @@ public class XmlMappingCollection
 
         // One mapping is deserialized from its own outer XML, so a broken mapping is logged and
         // the rest still load.
-        XmlSerializer serializer = new XmlSerializer(typeof(XmlMapping), types);
+        XmlSerializer serializer = mappingSerializer ?? (mappingSerializer = new XmlSerializer(typeof(XmlMapping), types));
         TextReader reader = new StringReader(element.OuterXml);
 
         try

@@ -86,7 +86,7 @@ public class DatatableTests
         DocumentDatatable<AIParametersDatatableElement> parameters = new DocumentDatatable<AIParametersDatatableElement>();
 
         Assert.Equal(2, localization.Deserialize(TestData.PathOf("Document.xml")).Length);
-        parameters.Deserialize(TestData.PathOf("Document.xml"));
+        TestData.UnderCommaDecimalCulture(() => parameters.Deserialize(TestData.PathOf("Document.xml")));
 
         Assert.Equal("Frigate", localization.GetValue("Ship.Title").Value.ToString());
         // A nameless element takes its parent's Name.

@@ -101,9 +101,14 @@ public class MappingTests
         GameObject hull = Traverse(new XmlNode[] { new XmlGameObjectNode { Prefab = "Ships/Hull", Nodes = new XmlNode[] { material } } });
 
         Material result = hull.renderer.materials[0];
-        Assert.Equal("Hull-base_a", result.name);
+        Assert.Equal("Hull-base_a (Instance)", result.name);
         Assert.Same(Resources.Assets["Textures/Ships/hull_worn_a_DIFF"], result.GetTexture("_MainTex"));
         Assert.Same(Resources.Assets["Textures/Ships/hull_a_NORM"], result.GetTexture("_BumpMap"));
+
+        // Path and Name may be left out.
+        material = new XmlGameObjectMaterialNode { Prefix = "Textures/Ships/hull" };
+        hull = Traverse(new XmlNode[] { new XmlGameObjectNode { Prefab = "Ships/Hull", Nodes = new XmlNode[] { material } } });
+        Assert.Same(Resources.Assets["Textures/Ships/hull_a_DIFF"], hull.renderer.materials[0].GetTexture("_MainTex"));
     }
 
     [Fact]
@@ -154,7 +159,7 @@ public class MappingTests
     {
         Resources.Assets.Clear();
         Shader shader = new Shader("_MainTex");
-        Material material = new Material(new Shader("_MainTex", "_BumpMap")) { name = "Hull-base_a" };
+        Material material = new Material(new Shader("_MainTex", "_BumpMap")) { name = "Hull-base_a (Instance)" };
         if (withHullPrefab)
         {
             Resources.Assets["Ships/Hull"] = new GameObject("Hull") { renderer = new Renderer { materials = new[] { material } } };

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 /// <summary>
@@ -53,5 +54,22 @@ public static class TestData
         string path = Path.GetTempFileName();
         File.WriteAllText(path, text);
         return path;
+    }
+
+    /// <summary>
+    /// Runs the action on a machine whose regional settings write decimals with a comma.
+    /// </summary>
+    public static void UnderCommaDecimalCulture(Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

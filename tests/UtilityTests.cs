@@ -56,6 +56,8 @@ public class UtilityTests
 
         Assert.True(compressed.Length < data.Length / 10);
         Assert.Equal(data, new MemoryStream(compressed).Uncompress());
+        // Cut-off data is an error, not a shorter result.
+        Assert.ThrowsAny<System.Exception>(() => new MemoryStream(compressed, 0, compressed.Length / 2).Uncompress());
     }
 
     [Fact]
@@ -162,6 +164,14 @@ public class UtilityTests
         Assert.True(coroutine.Finished);
         Assert.Equal(new[] { "start", "inner", "inner done", "after inner", "after break", "end" }, log);
         Assert.Null(Coroutine.StartCoroutine(null));
+
+        // Finish stops at a suspension instead of waiting on it for ever.
+        Coroutine suspended = Coroutine.StartCoroutine(Inner(log));
+        suspended.Suspended = true;
+        System.Threading.Thread finishing = new System.Threading.Thread(suspended.Finish) { IsBackground = true };
+        finishing.Start();
+        Assert.True(finishing.Join(5000));
+        Assert.False(suspended.Finished);
     }
 
     [Fact]
