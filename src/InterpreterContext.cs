@@ -129,9 +129,9 @@ public class InterpreterContext
 				{
 					replacement = false;
 				}
-				// Add is safe here only because the register lookup at the top missed this same
-				// token.
-				registers.Add(sequence, replacement);
+				// The token may have become this sequence only after earlier replacements, so the
+				// sequence can already be registered.
+				registers[sequence] = replacement;
 				return replacement;
 			}
 			else if (replacement != null)

@@ -169,7 +169,7 @@ public class SimulationObject
 				if(simulationModifierDescriptor.Path.ContainsAt(descriptor.Name, (simulationModifierDescriptor.Path.Length - 1)) &&
 					simulationModifierDescriptor.Path.CheckValidity(this) == true)
 				{
-					this.AddPropertyModifier(simulationModifierDescriptor, this, descriptor);
+					this.AddPropertyModifier(simulationModifierDescriptor, this, simulationDescriptor);
 				}
 			}
 		}

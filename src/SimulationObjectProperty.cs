@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
@@ -109,8 +110,8 @@ public SimulationObjectPropertyModifierDescriptor.OperationTypes TooltipOperatio
 	{
 		get { return value; }
 		// Clamped into [MinValue, MaxValue]. For example, with min 0 and max 10, assigning 12
-		// stores 10 and assigning -3 stores 0.
-		set { if (this.value != value) { this.value = Mathf.Min(MaxValue, Mathf.Max(MinValue, value)); } }
+		// stores 10 and assigning -3 stores 0; with min 1, assigning 0 stores 1.
+		set { this.value = Mathf.Min(MaxValue, Mathf.Max(MinValue, value)); }
 	}
     
     [XmlAttributeAttribute("Name")]
@@ -140,14 +141,14 @@ public SimulationObjectPropertyModifierDescriptor.OperationTypes TooltipOperatio
 		get
 		{
 			// float.MinValue is written as the word "Negative" so an unbounded minimum
-			// round-trips. Other values use the current culture's number format.
+			// round-trips. Other values use the invariant culture's number format.
 			if (MinValue == float.MinValue)
 			{
 				return ("Negative");
 			}
 			else
 			{
-				return (MinValue.ToString());
+				return (MinValue.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		
@@ -162,7 +163,7 @@ public SimulationObjectPropertyModifierDescriptor.OperationTypes TooltipOperatio
 				float v = 0.0f;
 				// Unparseable text yields a bound of 0, because TryParse sets v to 0 when it
 				// fails.
-				float.TryParse(value, out v);
+				float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
 				MinValue = v;
 			}
 		}
@@ -181,7 +182,7 @@ public SimulationObjectPropertyModifierDescriptor.OperationTypes TooltipOperatio
 			}
 			else
 			{
-				return (MaxValue.ToString());
+				return (MaxValue.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		
@@ -194,7 +195,7 @@ public SimulationObjectPropertyModifierDescriptor.OperationTypes TooltipOperatio
 			else
 			{
 				float v = 0.0f;
-				float.TryParse(value, out v);
+				float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
 				MaxValue = v;
 			}
 		}

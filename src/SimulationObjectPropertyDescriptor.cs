@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 using System.Xml.Serialization;
 
@@ -281,7 +282,7 @@ public class SimulationObjectPropertyDescriptor
 			}
 			else
 			{
-				return (MinValue.ToString());
+				return (MinValue.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -295,7 +296,7 @@ public class SimulationObjectPropertyDescriptor
 			{
 				float v = 0.0f;
 				// Unparseable text gives a bound of 0.
-				float.TryParse(value, out v);
+				float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
 				MinValue = v;
 			}
 		}
@@ -312,7 +313,7 @@ public class SimulationObjectPropertyDescriptor
 			}
 			else
 			{
-				return (MaxValue.ToString());
+				return (MaxValue.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -325,7 +326,7 @@ public class SimulationObjectPropertyDescriptor
 			else
 			{
 				float v = 0.0f;
-				float.TryParse(value, out v);
+				float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
 				MaxValue = v;
 			}
 		}

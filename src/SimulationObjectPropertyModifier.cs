@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Simulation object property modifier.
@@ -259,7 +260,7 @@ public class SimulationObjectPropertyModifier
             }
 
             float n = 0.0f;
-            if (float.TryParse(binding, out n))
+            if (float.TryParse(binding, NumberStyles.Float, CultureInfo.InvariantCulture, out n))
             {
                 return n;
             }

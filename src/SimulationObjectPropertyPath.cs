@@ -19,13 +19,13 @@ public class SimulationObjectPropertyPath
     /// <param name="path">Path.</param>
     public SimulationObjectPropertyPath(string path)
     {
-        ValidateString(path);
+        ValidateString(ref path);
         // Split keeps empty tokens, so "a//b" yields "a", "", "b". The empty middle token is the
         // any-depth wildcard handled in CountDown and BubbleDown.
         tokens = path.Split('/');
         for (int i = 0; i < tokens.Length; ++i)
         {
-            ValidateString(tokens[i]);
+            ValidateString(ref tokens[i]);
             if (i > 0)
             {
                 tokens[i].Replace(".", string.Empty);
@@ -409,11 +409,11 @@ public class SimulationObjectPropertyPath
         return (null);
     }
 
-    private void ValidateString(string input)
+    private void ValidateString(ref string input)
     {
-        input.Replace(" ", string.Empty);
-        input.Replace("\n", string.Empty);
-        input.Replace("\t", string.Empty);
+        input = input.Replace(" ", string.Empty);
+        input = input.Replace("\n", string.Empty);
+        input = input.Replace("\t", string.Empty);
     }
 
     /// <summary>

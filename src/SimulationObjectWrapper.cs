@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
@@ -105,10 +106,9 @@ public class SimulationObjectWrapper : IXmlSerializable {
 
                                     reader.ReadStartElement("Property");
 
-                                    // This parses with the current culture, as ToString does in
-                                    // WriteXml, so the file must be read under the same culture it
-                                    // was written with.
-                                    double value = Convert.ToDouble(reader.ReadString());
+                                    // This parses with the invariant culture, as ToString does in
+                                    // WriteXml, so a save loads under any culture.
+                                    double value = Convert.ToDouble(reader.ReadString(), CultureInfo.InvariantCulture);
 
                                     values[propertyName] = (float)value;
                                 }
@@ -300,8 +300,8 @@ public class SimulationObjectWrapper : IXmlSerializable {
                 writer.WriteStartElement("Property");
 
                 writer.WriteAttributeString("Name", (string)simulationProperty.Name);
-                // Saved in the current culture's number format; see ReadXml.
-                writer.WriteString(simulationProperty.BaseValue.ToString());
+                // Saved in the invariant culture's number format; see ReadXml.
+                writer.WriteString(simulationProperty.BaseValue.ToString(CultureInfo.InvariantCulture));
 
                 writer.WriteEndElement();
             }

@@ -12,7 +12,9 @@ public class DatatableTests
     {
         Datatable<SimulationObjectDescriptor> datatable = new Datatable<SimulationObjectDescriptor>();
 
-        SimulationObjectDescriptor[] read = datatable.Deserialize(TestData.PathOf("Descriptors.xml"));
+        SimulationObjectDescriptor[] read = null;
+        // Bounds read the same on a machine that writes decimals with a comma.
+        TestData.UnderCommaDecimalCulture(() => read = datatable.Deserialize(TestData.PathOf("Descriptors.xml")));
 
         Assert.Equal(3, read.Length);
         Assert.Equal(3, datatable.GetValues().Length);
@@ -24,6 +26,7 @@ public class DatatableTests
         SimulationObject shipObject = new SimulationObject("Ship", ship);
         shipObject.RefreshProperties();
         Assert.Equal(30f, shipObject.GetPropertyValue("Power"));
+        Assert.Equal(0.75f, shipObject.GetPropertyValue("Morale"));
     }
 
     [Fact]

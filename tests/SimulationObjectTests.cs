@@ -35,6 +35,7 @@ public class SimulationObjectTests
         Assert.False(new SimulationObjectPropertyPath("EmpireX/ShipA/FleetA").CheckValidity(empire));
         Assert.Equal(2, new SimulationObjectPropertyPath("EmpireX//ShipA").CountValidatedObjects(empire));
         Assert.Equal(1, new SimulationObjectPropertyPath("EmpireX,Rich/FleetA").CountValidatedObjects(empire));
+        Assert.Equal(1, new SimulationObjectPropertyPath("EmpireX, Rich/FleetA").CountValidatedObjects(empire));
         Assert.Equal(0, new SimulationObjectPropertyPath("EmpireX,Poor/FleetA").CountValidatedObjects(empire));
         Assert.Same(empire, new SimulationObjectPropertyPath("../EmpireX").GetFirstValidatedObject(ship));
         Assert.Same(fleet, new SimulationObjectPropertyPath(".../EmpireX/FleetA").GetFirstValidatedObject(ship));
@@ -106,9 +107,9 @@ public class SimulationObjectTests
         // ((10 - 3) * 2 / 4) = 3.5, 50 % of it, then + 5.
         Assert.Equal(10.25f, unit.GetPropertyValue("Value"));
 
-        // Percents add fractions of one base: 100 + 10 + 10.
-        unit = new SimulationObject("Unit", Descriptor("Unit", new SimulationObjectPropertyDescriptor("Value", 100f),
-            Modifier("Unit", "Value", "0.1", Operation.Percent), Modifier("Unit", "Value", "0.1", Operation.Percent)));
+        // Percents add fractions of one base: 100 + 10 + 10, also where decimals are written with a comma.
+        TestData.UnderCommaDecimalCulture(() => unit = new SimulationObject("Unit", Descriptor("Unit", new SimulationObjectPropertyDescriptor("Value", 100f),
+            Modifier("Unit", "Value", "0.1", Operation.Percent), Modifier("Unit", "Value", "0.1", Operation.Percent))));
         unit.RefreshProperties();
         Assert.Equal(120f, unit.GetPropertyValue("Value"));
     }
@@ -167,6 +168,7 @@ public class SimulationObjectTests
             new SimulationObjectPropertyDescriptor("Armor", 10f, 0f, 20f),
             new SimulationObjectPropertyDescriptor("Debt", -5f, float.MinValue),
             new SimulationObjectPropertyDescriptor("Shield", 15f, 0f),
+            new SimulationObjectPropertyDescriptor("Morale", 0f, 1f),
             Modifier("Unit", "Stock", "2", Operation.Addition),
             IsBase(Modifier("Unit", "Armor", "5", Operation.Addition)),
             Modifier("Unit", "Armor", "100", Operation.Addition),
@@ -182,6 +184,7 @@ public class SimulationObjectTests
         Assert.Equal(15f, unit.GetPropertyBaseValue("Armor"));
         Assert.Equal(-5f, unit.GetPropertyValue("Debt"));
         Assert.Equal(0f, unit.GetPropertyValue("Shield"));
+        Assert.Equal(1f, unit.GetPropertyValue("Morale"));
     }
 
     [Fact]

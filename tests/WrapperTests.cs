@@ -14,15 +14,17 @@ public class WrapperTests
         Datatable<SimulationObjectDescriptor> datatable = Register();
         SimulationObjectWrapper wrapper = new SimulationObjectWrapper { SimulationObject = new SimulationObject("Frigate", datatable.GetValue("ShipA")) };
         wrapper.SwapDescriptor(datatable.GetValue("HullHeavy"));
-        wrapper.SetPropertyBaseValue("Health", 40f);
+        wrapper.SetPropertyBaseValue("Health", 40.5f);
 
-        string xml = Write(wrapper.WriteXml);
+        // Saved where decimals are written with a comma, loaded where they are not.
+        string xml = null;
+        TestData.UnderCommaDecimalCulture(() => xml = Write(wrapper.WriteXml));
 
         SimulationObjectWrapper loaded = new SimulationObjectWrapper { SimulationObject = new SimulationObject("Frigate", datatable.GetValue("ShipA")) };
         loaded.SwapDescriptor(datatable.GetValue("HullHeavy"));
         Read(loaded, xml);
         loaded.RefreshProperties();
-        Assert.Equal(40f, loaded.GetPropertyValue("Health"));
+        Assert.Equal(40.5f, loaded.GetPropertyValue("Health"));
         Assert.Equal(30f, loaded.GetPropertyValue("Armor"));
 
         SimulationObjectWrapper empty = new SimulationObjectWrapper();
@@ -30,7 +32,7 @@ public class WrapperTests
         Assert.Equal("Frigate", empty.SimulationObject.Name.ToString());
         Assert.Equal(new[] { "ShipA", "HullHeavy" }, empty.SimulationObject.Descriptors.Select(descriptor => descriptor.Name.ToString()));
         empty.RefreshProperties();
-        Assert.Equal(40f, empty.GetPropertyValue("Health"));
+        Assert.Equal(40.5f, empty.GetPropertyValue("Health"));
         Assert.StartsWith("<Ship Class=\"SimulationObjectWrapper\"><Simulation Name=\"Frigate\">", Write(writer => wrapper.WriteOuterXml(writer, "Ship")));
     }
 
