@@ -146,7 +146,7 @@ public class BezierSpline
         // Symmetry C(n, k) = C(n, n - k) keeps the product short; for n = 3, k = 2 it computes 3 /
         // 1 = 3.
         k = k > n / 2 ? n - k : k;
-        return (float)this.FallingPower(n, k) / (float)Factorial(k);
+        return (float)this.FallingPower(n, k) / Factorial(k);
     }
 
     /// <summary>

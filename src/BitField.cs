@@ -47,7 +47,7 @@ public struct BitField
     // [/summary]
     public void ClearField()
     {
-        this.SetField((uint)0);
+        this.SetField(0);
     }
 
     // [summary]

@@ -26,8 +26,8 @@ public class SimulationObjectDescriptor
     /// <param name="type">Type.</param>
     public SimulationObjectDescriptor(string name, string type)
     {
-        Name = (StaticString)name;
-        Type = (StaticString)type;
+        Name = name;
+        Type = type;
     }
     #endregion
 

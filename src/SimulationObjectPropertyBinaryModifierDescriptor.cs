@@ -21,7 +21,7 @@ public class SimulationObjectPropertyBinaryModifierDescriptor : SimulationObject
     }
 
     public SimulationObjectPropertyBinaryModifierDescriptor(StaticString path, StaticString targetProperty, string left, string right, OperationTypes binaryOperationType, OperationTypes operationType) {
-        SerializablePath = (string)path;
+        SerializablePath = path;
         TargetProperty = targetProperty;
         Left = left;
         Right = right;

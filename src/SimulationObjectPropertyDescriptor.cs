@@ -60,9 +60,9 @@ public class SimulationObjectPropertyDescriptor
 		MaxValue = maxValue;
         // Only Compound, Output and Permanent are read from the flags argument, so compound
         // minimum or maximum must be set afterwards.
-        IsCompound = (((int)flags & (int) SimulationObjectPropertyBitField.Compound) == (int) SimulationObjectPropertyBitField.Compound);
-        IsOutput = (((int)flags & (int) SimulationObjectPropertyBitField.Output) == (int) SimulationObjectPropertyBitField.Output);
-        IsPermanent = (((int)flags & (int) SimulationObjectPropertyBitField.Permanent) == (int) SimulationObjectPropertyBitField.Permanent);
+        IsCompound = ((flags & SimulationObjectPropertyBitField.Compound) == SimulationObjectPropertyBitField.Compound);
+        IsOutput = ((flags & SimulationObjectPropertyBitField.Output) == SimulationObjectPropertyBitField.Output);
+        IsPermanent = ((flags & SimulationObjectPropertyBitField.Permanent) == SimulationObjectPropertyBitField.Permanent);
         TooltipOperationType = SimulationObjectPropertyModifierDescriptor.OperationTypes.Unknown;
     }
     #endregion

@@ -251,7 +251,7 @@ public class SimulationObjectPropertyModifier
                 // match, the name falls through to the number parse below.
                 foreach (SimulationObjectProperty p in propertySource.Properties)
                 {
-                    if (p.Name == (StaticString)binding)
+                    if (p.Name == binding)
                     {
                                     BindedProperties.Add(p);
                         return p;

@@ -48,7 +48,7 @@ public class SimulationObjectPropertyModifierDescriptor
     public SimulationObjectPropertyModifierDescriptor(StaticString path, StaticString targetProperty, string value, OperationTypes operationType)
     {
         // Assigning SerializablePath parses the string into a SimulationObjectPropertyPath.
-        SerializablePath = (string)path;
+        SerializablePath = path;
         TargetProperty = targetProperty;
         Value = value;
         OperationType = operationType;

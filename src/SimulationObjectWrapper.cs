@@ -47,14 +47,14 @@ public class SimulationObjectWrapper : IXmlSerializable {
     /// </summary>
     public virtual float GetPropertyValue(StaticString propertyName) {
         Diagnostics.Assert(null != SimulationObject, "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value for a simulation object that is null.");
-        Diagnostics.Assert(!string.IsNullOrEmpty((string)propertyName), "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value when the property name is not set.");
+        Diagnostics.Assert(!string.IsNullOrEmpty(propertyName), "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value when the property name is not set.");
         
         return SimulationObject.GetPropertyValue(propertyName, 0.0f);
     }
 
     public virtual float GetPropertyValue(StaticString propertyName, float defaultValue) {
         Diagnostics.Assert(null != SimulationObject, "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value for a simulation object that is null.");
-        Diagnostics.Assert(!string.IsNullOrEmpty((string)propertyName), "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value when the property name is not set.");
+        Diagnostics.Assert(!string.IsNullOrEmpty(propertyName), "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value when the property name is not set.");
         
         return SimulationObject.GetPropertyValue(propertyName, defaultValue);
     }
@@ -63,7 +63,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
         Diagnostics.Assert(null != SimulationObject, "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value for a simulation object that is null.");
         Diagnostics.Assert(!string.IsNullOrEmpty(propertyName), "[SimulationObjectWrapper] GetPropertyValue: cannot get the property value when the property name is not set.");
 
-        return SimulationObject.GetPropertyValue((StaticString)propertyName, 0.0f);
+        return SimulationObject.GetPropertyValue(propertyName, 0.0f);
     }
 
     public virtual XmlSchema GetSchema() {
@@ -224,7 +224,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
         Diagnostics.Assert(null != SimulationObject, "[SimulationObjectWrapper] SetPropertyBaseValue: cannot set a base property when the simulation object is null.");
         Diagnostics.Assert(!string.IsNullOrEmpty(propertyName), "[SimulationObjectWrapper] SetPropertyBaseValue: cannot set a base property when the property name is not set.");
 
-        SimulationObjectProperty propertyDescriptor = SimulationObject.GetProperty((StaticString)propertyName);
+        SimulationObjectProperty propertyDescriptor = SimulationObject.GetProperty(propertyName);
     
         if (propertyDescriptor != null) {
             propertyDescriptor.BaseValue = value;
@@ -270,7 +270,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
     /// be chosen when loading.
     /// </summary>
     public virtual void WriteOuterXml(XmlWriter writer, string elementName = null) {
-        Diagnostics.Assert(null != (object)writer);
+        Diagnostics.Assert(null != writer);
 
         writer.WriteStartElement(!String.IsNullOrEmpty(elementName) ? elementName : "SimulationObjectWrapper");
         writer.WriteAttributeString("Class", base.GetType().ToString());
@@ -279,13 +279,13 @@ public class SimulationObjectWrapper : IXmlSerializable {
     }
 
     public virtual void WriteXml(XmlWriter writer) {
-        Diagnostics.Assert(null != (object)writer);
+        Diagnostics.Assert(null != writer);
         Diagnostics.Assert(null != SimulationObject);
 
         writer.WriteStartElement("Simulation");
 
-        if (!String.IsNullOrEmpty((string)SimulationObject.Name)) {
-            writer.WriteAttributeString("Name", (string)SimulationObject.Name);
+        if (!String.IsNullOrEmpty(SimulationObject.Name)) {
+            writer.WriteAttributeString("Name", SimulationObject.Name);
         }
 
         writer.WriteStartElement("Properties");
@@ -299,7 +299,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
             {
                 writer.WriteStartElement("Property");
 
-                writer.WriteAttributeString("Name", (string)simulationProperty.Name);
+                writer.WriteAttributeString("Name", simulationProperty.Name);
                 // Saved in the invariant culture's number format; see ReadXml.
                 writer.WriteString(simulationProperty.BaseValue.ToString(CultureInfo.InvariantCulture));
 
@@ -318,7 +318,7 @@ public class SimulationObjectWrapper : IXmlSerializable {
             if (descriptor.Serializable) {
                 writer.WriteStartElement("Descriptor");
 
-                writer.WriteAttributeString("Name", (string)descriptor.Name);
+                writer.WriteAttributeString("Name", descriptor.Name);
 
                 writer.WriteEndElement();
             }
