@@ -153,8 +153,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        if (this.Overrides != null)
 	        {
 	            var xmlSerializer = new XmlSerializer(typeof(SerializableList < T >), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
-	            var list2 = (SerializableList<T>)xmlSerializer.Deserialize(file);
-	            list = list2.Elements;
+	            list = ((SerializableList<T>)xmlSerializer.Deserialize(file)).Elements;
 	        }
 	        else
 	        {
@@ -240,8 +239,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        if (this.Overrides != null)
 	        {
 	            var xmlSerializer = new XmlSerializer(typeof(SerializableList < T >), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
-	            var list = (SerializableList<T>)xmlSerializer.Deserialize(textReader);
-	            result = list.Elements;
+	            result = ((SerializableList<T>)xmlSerializer.Deserialize(textReader)).Elements;
 	        }
 	        else
 	        {

@@ -108,8 +108,6 @@ public class InterpreterContext
 				{
 					replacementKey = FindRemplacementKey("count(", ")", sequence);
 
-					replacement = 0;
-
 					SimulationObjectPropertyPath path = new SimulationObjectPropertyPath(replacementKey);
 					replacement = path.CountValidatedObjects(this.SimulationObject);
 				}

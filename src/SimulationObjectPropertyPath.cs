@@ -425,8 +425,7 @@ public class SimulationObjectPropertyPath
 
         if (token.IndexOf(',') == -1)
         {
-            bool test = current.Tags.Contains(token);
-            return test;
+            return current.Tags.Contains(token);
         }
         else
         {
