@@ -130,8 +130,7 @@ public class Coroutine
     public void RunFor(float seconds)
     {
         long currentTime = System.DateTime.Now.Ticks;
-        // DateTime ticks are 100 ns, so one second is 10,000,000 ticks.
-        long executeTimeInTicks = (long)(seconds * 10000000f);
+        long executeTimeInTicks = (long)(seconds * System.TimeSpan.TicksPerSecond);
 
         while (!this.Finished && !this.Suspended && (System.DateTime.Now.Ticks - currentTime) < executeTimeInTicks)
         {

@@ -275,7 +275,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
              The downside is that namespaces (xmlns:...) have to be repeated at each lowest child xml element.*/
             var xmlDocument = new XmlDocument();
             XmlDeclaration xmlDeclaration = xmlDocument.CreateXmlDeclaration("1.0", Encoding.UTF8.WebName, string.Empty);
-            XmlElement rootXmlElement = xmlDocument.CreateElement("Datatable");
+            XmlElement rootXmlElement = xmlDocument.CreateElement(datatableRootName);
             XmlAttribute xmlAttribute1 = xmlDocument.CreateAttribute("xmlns:xsi");
             xmlAttribute1.Value = "http://www.w3.org/2001/XMLSchema-instance";
             rootXmlElement.Attributes.Append(xmlAttribute1);

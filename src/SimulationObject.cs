@@ -292,7 +292,7 @@ public class SimulationObject
 		{
 			// Providers at "..." steps are replayed on the detached child, its own root now, in
 			// place of their registration there.
-			if (provider.Path[provider.Index] == "...")
+			if (provider.Path[provider.Index] == SimulationObjectPropertyPath.Root)
 			{
 				other.RemoveModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
 				other.AddModifierDescriptorWithPath(provider.Index, provider.PropertyModifierDescriptor, provider.Source, provider.DescriptorSource);
