@@ -129,10 +129,10 @@ public struct BitField
     // [returns]String representation of bit field.[/returns]
     public string ToStringDecimal()
     {
-        string binaryBitField = string.Empty;
+        string decimalBitField = string.Empty;
         try
         {
-            binaryBitField = string.Format("{0}", this.Bits);
+            decimalBitField = string.Format("{0}", this.Bits);
         }
         catch (ArgumentNullException e)
         {
@@ -143,7 +143,7 @@ public struct BitField
             Diagnostics.LogError("[BitField] ToStringDecimal: exception caught.", e.ToString());
         }
 
-        return binaryBitField;
+        return decimalBitField;
     }
 
     // [summary]
@@ -152,12 +152,12 @@ public struct BitField
     // [returns]String representation of bit field.[/returns]
     public string ToStringHexadecimal()
     {
-        string binaryBitField = string.Empty;
+        string hexadecimalBitField = string.Empty;
         try
         {
             // x4 pads to at least four hex digits but does not truncate, so values above 0xFFFF
             // print with more digits.
-            binaryBitField = string.Format("{0:x4}", this.Bits);
+            hexadecimalBitField = string.Format("{0:x4}", this.Bits);
         }
         catch (ArgumentNullException e)
         {
@@ -168,7 +168,7 @@ public struct BitField
             Diagnostics.LogError("[BitField] ToStringHexadecimal: exception caught.", e.ToString());
         }
 
-        return binaryBitField;
+        return hexadecimalBitField;
     }
 
     // [summary]

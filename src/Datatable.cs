@@ -276,12 +276,12 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
             var xmlDocument = new XmlDocument();
             XmlDeclaration xmlDeclaration = xmlDocument.CreateXmlDeclaration("1.0", Encoding.UTF8.WebName, string.Empty);
             XmlElement rootXmlElement = xmlDocument.CreateElement(datatableRootName);
-            XmlAttribute xmlAttribute1 = xmlDocument.CreateAttribute("xmlns:xsi");
-            xmlAttribute1.Value = "http://www.w3.org/2001/XMLSchema-instance";
-            rootXmlElement.Attributes.Append(xmlAttribute1);
-            XmlAttribute xmlAttribute2 = xmlDocument.CreateAttribute("xmlns:xsd");
-            xmlAttribute2.Value = "http://www.w3.org/2001/XMLSchema";
-            rootXmlElement.Attributes.Append(xmlAttribute2);
+            XmlAttribute xsiNamespaceAttribute = xmlDocument.CreateAttribute("xmlns:xsi");
+            xsiNamespaceAttribute.Value = "http://www.w3.org/2001/XMLSchema-instance";
+            rootXmlElement.Attributes.Append(xsiNamespaceAttribute);
+            XmlAttribute xsdNamespaceAttribute = xmlDocument.CreateAttribute("xmlns:xsd");
+            xsdNamespaceAttribute.Value = "http://www.w3.org/2001/XMLSchema";
+            rootXmlElement.Attributes.Append(xsdNamespaceAttribute);
             xmlDocument.AppendChild(xmlDeclaration);
             xmlDocument.AppendChild(rootXmlElement);
 

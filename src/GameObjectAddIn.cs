@@ -6,7 +6,7 @@ using UnityEngine;
 /// previous object is put back on leave.
 /// </summary>
 public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
-    private GameObject root;
+    private GameObject parent;
     private GameObject gameObject;
     private Stack<GameObject> previous = new Stack<GameObject>();
 
@@ -16,7 +16,7 @@ public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
     public override void OnEnter(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal) {
         // The parent is kept so OnLeave can restore it; each node's is stacked, so a nested node
         // of the same kind does not overwrite it.
-        root = gameObject;
+        parent = gameObject;
 
         string name = string.IsNullOrEmpty(node.Name) ? "GameObject" : traversal.InterpreterContext.Evaluate(node.Name).ToString();
 
@@ -42,9 +42,9 @@ public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
             }
         }
 
-        if (null != this.gameObject && null != root) {
+        if (null != this.gameObject && null != parent) {
             // Parenting resets the local transform, so the prefab sits exactly on its parent.
-            this.gameObject.transform.parent        = root.transform;
+            this.gameObject.transform.parent        = parent.transform;
             this.gameObject.transform.localPosition = Vector3.zero;
             this.gameObject.transform.localRotation = Quaternion.identity;
             this.gameObject.transform.localScale    = Vector3.one;
@@ -54,7 +54,7 @@ public class GameObjectAddIn : SimulationObjectTraversal.AddIn {
 
         // At the root there is no parent, so the new object is left as the current one and the
         // caller can pick it up as the result.
-        previous.Push(null != root ? root : this.gameObject);
+        previous.Push(null != parent ? parent : this.gameObject);
     }
 
     public override void OnLeave(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal) {

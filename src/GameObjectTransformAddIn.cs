@@ -27,11 +27,11 @@ public class GameObjectTransformAddIn : SimulationObjectTraversal.AddIn
     {
         if (node is XmlGameObjectTransformNode)
         {
-            XmlGameObjectTransformNode t = node as XmlGameObjectTransformNode;
+            XmlGameObjectTransformNode transformNode = node as XmlGameObjectTransformNode;
 
             // Multiplies the current scale, so nested or repeated Transform nodes compound; 2 then
             // 0.5 restores the size.
-            gameObject.transform.localScale *= t.UniformScale;
+            gameObject.transform.localScale *= transformNode.UniformScale;
         }
     }
 }

@@ -89,11 +89,11 @@ public class SimulationObjectDescriptor
         {
             // The element name in XML chooses whether each entry is deserialized as the binary or
             // the plain modifier descriptor.
-            return propertyModifierDescritors;
+            return propertyModifierDescriptors;
         }
         set
         {
-            propertyModifierDescritors = value;
+            propertyModifierDescriptors = value;
         }
     }
 
@@ -163,7 +163,7 @@ public class SimulationObjectDescriptor
     /// <summary>
     /// Both lists start empty rather than null, so a table with no entries still iterates safely.
     /// </summary>
-    private List<SimulationObjectPropertyModifierDescriptor> propertyModifierDescritors = new List<SimulationObjectPropertyModifierDescriptor>();
+    private List<SimulationObjectPropertyModifierDescriptor> propertyModifierDescriptors = new List<SimulationObjectPropertyModifierDescriptor>();
     private List<SimulationObjectPropertyDescriptor> propertyDescriptors = new List<SimulationObjectPropertyDescriptor>();
     #endregion
 }

@@ -210,8 +210,8 @@ public class SimulationObjectWrapper : IXmlSerializable {
     /// A null descriptor is sent with the event because several descriptors may have been removed
     /// at once.
     /// </summary>
-    public void RemoveDescriptorsByName(StaticString descriptorNames) {
-        SimulationObject.RemoveDescriptorsByName(descriptorNames);
+    public void RemoveDescriptorsByName(StaticString descriptorName) {
+        SimulationObject.RemoveDescriptorsByName(descriptorName);
 
         // Collection may have completely changed
         OnDescriptorCollectionChanged(null, CollectionChangeAction.Remove);
@@ -224,12 +224,12 @@ public class SimulationObjectWrapper : IXmlSerializable {
         Diagnostics.Assert(null != SimulationObject, "[SimulationObjectWrapper] SetPropertyBaseValue: cannot set a base property when the simulation object is null.");
         Diagnostics.Assert(!string.IsNullOrEmpty(propertyName), "[SimulationObjectWrapper] SetPropertyBaseValue: cannot set a base property when the property name is not set.");
 
-        SimulationObjectProperty propertyDescriptor = SimulationObject.GetProperty(propertyName);
+        SimulationObjectProperty property = SimulationObject.GetProperty(propertyName);
     
-        if (propertyDescriptor != null) {
-            propertyDescriptor.BaseValue = value;
+        if (property != null) {
+            property.BaseValue = value;
 
-            OnPropertyChanged(propertyDescriptor); 
+            OnPropertyChanged(property); 
         }
     }
 

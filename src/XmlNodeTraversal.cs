@@ -90,15 +90,15 @@ public abstract class XmlNodeTraversal
     {
         // With IgnoreCase, a handler such as "onentermaterial" also matches the node type
         // "Material".
-        MethodInfo onEnter = this.GetType().GetMethod(method, flags);
+        MethodInfo methodInfo = this.GetType().GetMethod(method, flags);
 
-        if (null != onEnter)
+        if (null != methodInfo)
         {
             try
             {
                 // Exceptions from handlers are swallowed, so one failing node does not stop the
                 // walk of its siblings or children.
-                onEnter.Invoke(this, parameters);
+                methodInfo.Invoke(this, parameters);
             }
             catch 
             {}
