@@ -679,7 +679,7 @@ public class SimulationObject
 	{
 		if(path == null) { return ; }
 
-		// Parent steps record an ascending provider and go up; "..." goes up until an ancestor has
+		// Parent steps record an ascending provider and go up; ".." goes up until an ancestor has
 		// the next tag; Root registers on every ancestor and then descends from the top.
 		if (index < path.Length)
 		{
@@ -693,7 +693,7 @@ public class SimulationObject
 			}
 			else if (path[index] == SimulationObjectPropertyPath.ParentRecursive)
 			{
-				// Reads the step after "..."; a path ending in "..." throws.
+				// Reads the step after ".."; a path ending in ".." throws.
 				if (CompareTags(path[index + 1]) == true)
 				{
 					BubbleDown(path, (index + 1), propertyModifierDescriptor, source, descriptorSource, isRemoving);
