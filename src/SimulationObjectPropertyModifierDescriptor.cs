@@ -236,6 +236,5 @@ public class SimulationObjectPropertyModifierDescriptor
     #endregion
 
     #region fields
-    private SimulationObjectPropertyPath path;
     #endregion
 }
