@@ -152,13 +152,13 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        // overrides and extra types apply.
 	        if (this.Overrides != null)
 	        {
-	            var xmlSerializer = new XmlSerializer(typeof(SerializableList < T >), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
+	            var xmlSerializer = new XmlSerializer(typeof(SerializableList<T>), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
 	            list = ((SerializableList<T>)xmlSerializer.Deserialize(file)).Elements;
 	        }
 	        else
 	        {
-	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute));
-	            list = (List < T >)xmlSerializer.Deserialize(file);
+	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List<T>), xmlRootAttribute));
+	            list = (List<T>)xmlSerializer.Deserialize(file);
 	        }
 
 	        foreach (var current in list)
@@ -238,13 +238,13 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
 	        IEnumerable<T> result = null;
 	        if (this.Overrides != null)
 	        {
-	            var xmlSerializer = new XmlSerializer(typeof(SerializableList < T >), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
+	            var xmlSerializer = new XmlSerializer(typeof(SerializableList<T>), this.Overrides, this.ExtraTypes, xmlRootAttribute, string.Empty);
 	            result = ((SerializableList<T>)xmlSerializer.Deserialize(textReader)).Elements;
 	        }
 	        else
 	        {
-	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List < T >), xmlRootAttribute));
-	            result = (List < T >)xmlSerializer.Deserialize(textReader);
+	            var xmlSerializer = listXmlSerializer ?? (listXmlSerializer = new XmlSerializer(typeof(List<T>), xmlRootAttribute));
+	            result = (List<T>)xmlSerializer.Deserialize(textReader);
 	        }
 
 	        foreach (var current in result)
