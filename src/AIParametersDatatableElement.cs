@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class AIParametersDatatableElement : IDatatableElement
 {
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     /// <summary>
     /// Initializes a new instance of the <see cref="AIParametersDatatableElement" /> class.
@@ -17,14 +17,14 @@ public class AIParametersDatatableElement : IDatatableElement
     }
 
     #endregion Constructors 
-    #region [regionname] Types (1) 
+    #region Types (1) 
 
     /// <summary>
     /// Contains the AI parameters for a building.
     /// </summary>
     public class AIParameter
     {
-        #region [regionname] Constructors and Destructor
+        #region Constructors and Destructor
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AIParameter" /> class.
@@ -34,7 +34,7 @@ public class AIParametersDatatableElement : IDatatableElement
         }
 
         #endregion Constructors 
-        #region [regionname] Properties (5) 
+        #region Properties (5) 
 
         /// <summary>
         /// Gets the name of this instance.
@@ -108,7 +108,7 @@ public class AIParametersDatatableElement : IDatatableElement
         #endregion Properties 
     }
     #endregion Types 
-    #region [regionname] Properties (3) 
+    #region Properties (3) 
 
     /// <summary>
     /// Gets or sets the name of this instance.
@@ -178,7 +178,7 @@ public class AIParametersDatatableElement : IDatatableElement
     }
 
     #endregion Properties 
-    #region [regionname] Methods (1) 
+    #region Methods (1) 
 
     /// <summary>
     /// Gets the AI parameter.

@@ -9,7 +9,7 @@ using UnityEngine;
 [Serializable]
 public class BezierSpline
 {
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     /// <summary>
     /// The array is stored as given, not copied, so later changes by the caller alter the curve.
@@ -20,7 +20,7 @@ public class BezierSpline
     }
     #endregion Constructors
 
-    #region [regionname] Properties (1) 
+    #region Properties (1) 
 
     public Vector3[] ControlPoints
     {
@@ -31,7 +31,7 @@ public class BezierSpline
     }
     #endregion Properties 
 
-    #region [regionname] Methods (8) 
+    #region Methods (8) 
 
     /// <summary>
     /// Evaluates the segment between control points index and index + 1; localPercent runs 0 to 1
@@ -189,7 +189,7 @@ public class BezierSpline
 
     #endregion Methods 
 
-    #region [regionname] Fields (1) 
+    #region Fields (1) 
 
     private Vector3[] controlPoints;
     #endregion Fields 

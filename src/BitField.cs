@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public struct BitField
 {
-    #region [regionname] Methods (8) 
+    #region Methods (8) 
 
     // [summary]
     // Constructor from bits.
@@ -215,7 +215,7 @@ public struct BitField
 
     #endregion Methods 
 
-    #region [regionname] Types (1) 
+    #region Types (1) 
 
     /// <summary>
     /// Flag enumeration type that sets the bit field as unsigned integer.
@@ -265,7 +265,7 @@ public struct BitField
 
     #endregion Types 
 
-    #region [regionname] Fields (1) 
+    #region Fields (1) 
 
     private uint bits;
     #endregion Fields 

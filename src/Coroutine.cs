@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Coroutine
 {
-    #region [regionname] Methods (9) 
+    #region Methods (9) 
 
     private Coroutine(IEnumerator enumerator)
     {
@@ -144,7 +144,7 @@ public class Coroutine
     }
     #endregion Methods 
 
-    #region [regionname] Types (1) 
+    #region Types (1) 
 
     /// <summary>
     /// [Return Coroutine.CoroutineOrder.BreakFor]
@@ -160,7 +160,7 @@ public class Coroutine
     }
     #endregion Types 
 
-    #region [regionname] Fields (1) 
+    #region Fields (1) 
 
     private Stack<IEnumerator> enumerators;
     #endregion Fields 

@@ -13,7 +13,7 @@ using System.Xml.XPath;
 /// <typeparam name="T">Generic dictionary type.</typeparam>
 public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T : IDatatableElement
 {
-    #region [regionname] Methods (14) 
+    #region Methods (14) 
 
     public XmlAttributeOverrides Overrides { get; set; }
 
@@ -374,7 +374,7 @@ public class Datatable<T> : Dictionary<StaticString, T>, IDatatable<T> where T :
     }
     #endregion Methods 
 
-    #region [regionname] Fields (4) 
+    #region Fields (4) 
 
     private const string datatableRootName = "Datatable";
     /// <summary>

@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 /// <typeparam name="T">Generic dictionary type.</typeparam>
 public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
 {
-    #region [regionname] Methods (3) 
+    #region Methods (3) 
 
     /// <summary>
     /// Deserialize a TextAsset synchronously and then add valid elements to this datatable.
@@ -123,12 +123,12 @@ public class DocumentDatatable<T> : Datatable<T> where T : IDatatableElement
     }
     #endregion Methods 
 
-    #region [regionname] Properties (1) 
+    #region Properties (1) 
 
     public Dictionary<Type, List<string>> XmlElementNameByType { get { return this.xmlElementNameByType; } }
     #endregion Properties 
 
-    #region [regionname] Fields (2) 
+    #region Fields (2) 
 
     private Dictionary<Type, List<string>> xmlElementNameByType = new Dictionary<Type, List<string>>();
     /// <summary>

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 [XmlRoot("LocalizationPair")]
 public class LocalizationDatatableElement : IDatatableElement
 {
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     public LocalizationDatatableElement()
     {
@@ -20,7 +20,7 @@ public class LocalizationDatatableElement : IDatatableElement
     }
     #endregion Constructors 
 
-    #region [regionname] Properties (4) 
+    #region Properties (4) 
 
     [XmlIgnore]
     public StaticString Name { get; set; }

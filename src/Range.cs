@@ -7,7 +7,7 @@ using System;
 [Serializable]
 public class Range
 {
-    #region [regionname] Properties (2) 
+    #region Properties (2) 
 
     /// <summary>
     /// Gets the length of the range.
@@ -45,7 +45,7 @@ public class Range
     }
     #endregion Properties 
 
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     /// <summary>
     /// Initializes a new instance of the <see cref="Range" /> class.
@@ -85,7 +85,7 @@ public class Range
     }
     #endregion Constructors 
 
-    #region [regionname] Fields (3) 
+    #region Fields (3) 
 
     public float Min;
     private float value;

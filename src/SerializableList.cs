@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class SerializableList <T>
 {
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     public SerializableList ()
     {
@@ -14,7 +14,7 @@ public class SerializableList <T>
 
     #endregion Constructors 
 
-    #region [regionname] Properties (1) 
+    #region Properties (1) 
 
     public List<T> Elements
     {

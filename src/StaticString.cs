@@ -16,7 +16,7 @@ using System.Xml.Schema;
 [Serializable]
 public class StaticString : IComparable<StaticString>, IXmlSerializable
 {
-    #region [regionname] Constructors and Destructor
+    #region Constructors and Destructor
 
     /// <summary>
     /// Initializes a new instance of the <see cref="StaticString" /> class.
@@ -79,7 +79,7 @@ public class StaticString : IComparable<StaticString>, IXmlSerializable
     }
 
     #endregion Constructors 
-    #region [regionname] Properties (1) 
+    #region Properties (1) 
 
     /// <summary>
     /// Gets a global string.Empty.
@@ -90,7 +90,7 @@ public class StaticString : IComparable<StaticString>, IXmlSerializable
     public static StaticString Empty { get; private set; }
 
     #endregion Properties 
-    #region [regionname] Methods (11) 
+    #region Methods (11) 
 
     /// <summary>
     /// Compares the specified x.
@@ -294,7 +294,7 @@ public class StaticString : IComparable<StaticString>, IXmlSerializable
         return x.handle != y.handle;
     }
     #endregion Methods 
-    #region [regionname] Fields (4) 
+    #region Fields (4) 
 
     /// <summary>
     /// These tables are static and unsynchronized, so creating StaticStrings from several threads
@@ -305,7 +305,7 @@ public class StaticString : IComparable<StaticString>, IXmlSerializable
     private int handle;
     #endregion Fields 
 
-    #region [regionname] Constructors (1) 
+    #region Constructors (1) 
 
     /// <summary>
     /// Initializes static members of the <see cref="StaticString" /> class.
